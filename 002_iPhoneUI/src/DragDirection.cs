@@ -1,0 +1,14 @@
+namespace iPhoneUI
+{
+	/// <summary>
+	/// The direction of a drag gesture, with None when there was no movement.
+	/// </summary>
+	enum DragDirection
+	{
+		None,
+		Up,
+		Down,
+		Left,
+		Right
+	}
+}
