@@ -84,4 +84,21 @@ namespace iPhoneUI
 		PixelFormat64bppPARGB = (14 | (64 << 8) | PixelFormatAlpha | PixelFormatPAlpha | PixelFormatExtended),
 		PixelFormatMax = 15
 	};
+
+	/// <summary>
+	/// The layout must match the imaging library's image info struct.
+	/// </summary>
+	[StructLayout(LayoutKind.Sequential)]
+	public struct ImageInfo
+	{
+		public Guid RawDataFormat;
+		public PixelFormatID PixelFormat;
+		public UInt32 Width;
+		public UInt32 Height;
+		public UInt32 TileWidth;
+		public UInt32 TileHeight;
+		public double Xdpi;
+		public double Ydpi;
+		public UInt32 Flags;
+	}
 }

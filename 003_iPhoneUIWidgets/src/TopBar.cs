@@ -60,6 +60,7 @@ namespace iPhoneUI.Widgets
 		#endregion Point & Rectangle Members
 
 		private bool o;
+		private Font m_fontBattery;
 
 		[DllImport("coredll.dll")]
 		public static extern void AudioUpdateFromRegistry();
@@ -267,6 +268,18 @@ namespace iPhoneUI.Widgets
             get { return o; }
             set { o = value; }
         }
+        /// <summary>
+        /// Font of the battery percentage; replacing it disposes the old one.
+        /// </summary>
+        public Font FontBattery
+        {
+            get { return m_fontBattery; }
+            set
+            {
+                SafeDisposer.SafeDispose(m_fontBattery);
+                m_fontBattery = value;
+            }
+        }
 		#region OnDraw
         protected override void OnDraw(Canvas canvas, Rectangle clipBounds)
         {
@@ -468,6 +481,34 @@ namespace iPhoneUI.Win32
 		/// Low (&lt; 33% charged)
 		/// </summary>
 		BATTERY_FLAG_LOW = 0x02
+	}
+
+	/// <summary>
+	/// The layout must match the native power status struct, so do not reorder the fields.
+	/// </summary>
+	[StructLayout(LayoutKind.Sequential)]
+	public class SYSTEM_POWER_STATUS_EX2
+	{
+		public ACLineStatus ACLineStatus;
+		public BatteryFlag BatteryFlag;
+		public byte BatteryLifePercent;
+		public byte Reserved1;
+		public uint BatteryLifeTime;
+		public uint BatteryFullLifeTime;
+		public byte Reserved2;
+		public BatteryFlag BackupBatteryFlag;
+		public byte BackupBatteryLifePercent;
+		public byte Reserved3;
+		public uint BackupBatteryLifeTime;
+		public uint BackupBatteryFullLifeTime;
+		public uint BatteryVoltage;
+		public uint BatteryCurrent;
+		public uint BatteryAverageCurrent;
+		public uint BatteryAverageInterval;
+		public uint BatterymAHourConsumed;
+		public uint BatteryTemperature;
+		public uint BackupBatteryVoltage;
+		public BatteryChemistry BatteryChemistry;
 	}
 }
 #endregion
