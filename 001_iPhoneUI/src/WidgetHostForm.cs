@@ -147,7 +147,7 @@ namespace iPhoneUI {
         /// </summary>
         public static void VibratePhone()
         {
-			string assemblyDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+			string assemblyDirectory = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath);
 			string configPath = Path.Combine(assemblyDirectory, "Vibration.txt");
                 
             string line;

@@ -27,7 +27,7 @@ namespace iPhoneUI.Commands
         /// </summary>
         public static void VibratePhone()
         {
-            string path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+            string path = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath);
             path = Path.Combine(path, "Vibration.txt");
             string content;
 
