@@ -417,10 +417,11 @@ namespace iPhoneUI {
 		
 		public Rectangle PageBounds {
 			get {
-				// Pages fill the area below the lowest host widget. Max throws on an empty
-				// sequence, so at least one host widget must be configured. Example: widgets
+				// Pages fill the area below the lowest host widget that is not snapped to the
+				// bottom; bottom widgets are drawn over the page. Max throws on an empty
+				// sequence, so at least one such host widget must be configured. Example: widgets
 				// ending at 40 on a 640-high form give a page rectangle from y=40, 600 high.
-				int bottom = m_hostWidgets.Values.Max(w => w.ClientArea.Bottom);
+				int bottom = m_hostWidgets.Values.Where(w => w.SnapStyle != SnapStyle.Bottom).Max(w => w.ClientArea.Bottom);
 				return new Rectangle(0, bottom, ClientRectangle.Width, Height - bottom);
 			}
 		}
