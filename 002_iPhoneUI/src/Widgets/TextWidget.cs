@@ -9,11 +9,6 @@ namespace iPhoneUI.Widgets
     {
         private Font m_font;
 
-        protected TextWidget()
-        {
-            ForeColor = Color.White;
-        }
-
         /// <summary>
         /// Replacing the font disposes the old one.
         /// </summary>
