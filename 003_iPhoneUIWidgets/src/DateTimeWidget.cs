@@ -28,6 +28,8 @@ namespace iPhoneUI.Widgets
 			RegisterSystemStateChange(Microsoft.WindowsMobile.Status.SystemProperty.PhoneMessageCount);			
 			RegisterSystemStateChange(Microsoft.WindowsMobile.Status.SystemProperty.PhoneVoicemailCount);			
 			SetInitialSize(new Size(0, 76));
+			// The clock is redrawn every second so that it keeps the time.
+			SetUpdateTimer(1000);
 			base.OnSetOwner();
 		}
 

@@ -208,6 +208,8 @@ namespace iPhoneUI.Widgets
 			// draw.
 			UpdateDisplay();
 			Layout();
+			// The time is redrawn every second so that it keeps the time.
+			SetUpdateTimer(1000);
 			base.OnSetOwner();
 		}
 
