@@ -11,9 +11,11 @@ public class CommandTests
     /// </summary>
     static string Program(string name, out string output)
     {
-        string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+        string folder = Path.Combine(Path.GetTempPath(), "iPhoneUI.Tests");
         string path = Path.Combine(folder, name);
         output = Path.Combine(folder, "out");
+        if (Directory.Exists(folder))
+            Directory.Delete(folder, true);
         Directory.CreateDirectory(folder);
         File.WriteAllText(path, "#!/bin/sh\necho \"[$*]\" >> \"" + output + "\"\n");
         Process.Start("chmod", "+x " + path).WaitForExit();

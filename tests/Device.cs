@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Diagnostics;
 using System.Drawing;
 using System.IO;
@@ -7,6 +9,7 @@ using System.Threading;
 using System.Windows.Forms;
 using iPhoneUI;
 using iPhoneUI.Shell;
+using iPhoneUI.Widgets;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -17,7 +20,7 @@ using Xunit;
 static class Device
 {
     public static readonly string Folder = Path.GetDirectoryName(new Uri(typeof(WidgetHostForm).Assembly.CodeBase).LocalPath);
-    static readonly string LogPath = Path.Combine(Path.GetTempPath(), "device-" + Process.GetCurrentProcess().Id + ".log");
+    static readonly string LogPath = Path.Combine(Path.GetTempPath(), "iPhoneUI.Tests.log");
 
     static Device()
     {
@@ -80,6 +83,15 @@ static class Device
     public static T Field<T>(object instance, string name)
     {
         return (T)typeof(WidgetHostForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(instance);
+    }
+
+    /// <summary>
+    /// Leaves the widgets' redraws to state changes alone.
+    /// </summary>
+    public static void StopUpdateTimers(WidgetHostForm form)
+    {
+        foreach (Widget widget in Field<IDictionary<string, Widget>>(form, "m_hostWidgets").Values.Concat(CurrentPage(form).Widgets.Values))
+            widget.SetUpdateTimer(int.MaxValue);
     }
 
     public static Page CurrentPage(WidgetHostForm form)

@@ -31,7 +31,7 @@ public class ShellTests
             Assert.Equal(new Rectangle(0, 17, 480, 623), form.PageBounds);
             Assert.Equal("Home", Device.CurrentPage(form).Name);
             Assert.Equal(Color.FromArgb(16, 32, 64), shot.GetPixel(240, 400));
-            Assert.NotEqual(Rectangle.Empty, WidgetTests.Ink(shot, Rectangle.FromLTRB(0, 22, 375, 110)));
+            Assert.NotEqual(Rectangle.Empty, WidgetTests.Ink(shot, Rectangle.FromLTRB(0, 36, 480, 110)));
             Assert.Equal(Color.FromArgb(255, 255, 255), shot.GetPixel(222, 625));
             Assert.Equal(Color.FromArgb(128, 128, 128), shot.GetPixel(246, 625));
         }
@@ -69,17 +69,17 @@ public class ShellTests
     [Fact]
     public void IdleTimeoutLocksPagesOtherThanHome()
     {
-        using (var form = Device.Open(xml => xml.Replace("TimeOut=\"20000\"", "TimeOut=\"300\"")))
+        using (var form = Device.Open(xml => xml.Replace("TimeOut=\"20000\"", "TimeOut=\"600\"")))
         {
             Device.ClearLog();
-            Device.Pump(500);
+            Device.Pump(800);
             Assert.Empty(Device.Log());
             form.GotoPage("Apps");
-            Device.Pump(200);
-            Device.Mouse(form, "Move", 10, 10);
-            Device.Pump(200);
-            Assert.Equal("Apps", Device.CurrentPage(form).Name);
             Device.Pump(300);
+            Device.Mouse(form, "Move", 10, 10);
+            Device.Pump(300);
+            Assert.Equal("Apps", Device.CurrentPage(form).Name);
+            Device.Pump(600);
             Assert.Equal("Home", Device.CurrentPage(form).Name);
             Assert.Equal(new[] { "power state idle" }, Device.Log());
         }

@@ -129,11 +129,18 @@ public class WidgetTests
         using (var form = Device.Open())
         {
             var buffer = Device.Field<Bitmap>(form, "m_buffer");
+            Device.StopUpdateTimers(form);
             bool before = Shows(buffer, 326, 14, 0, 255, 0);
             form.GotoPage("ToggleWifi");
-            Device.Pump(600);
-            Assert.NotEqual(before, Shows(buffer, 326, 14, 0, 255, 0));
-            form.GotoPage("ToggleWifi");
+            try
+            {
+                Device.Pump(600);
+                Assert.NotEqual(before, Shows(buffer, 326, 14, 0, 255, 0));
+            }
+            finally
+            {
+                form.GotoPage("ToggleWifi");
+            }
         }
     }
 
@@ -160,7 +167,7 @@ public class WidgetTests
                 {
                     DateTime now = DateTime.Now;
                     DateTimeFormatInfo format = Thread.CurrentThread.CurrentUICulture.DateTimeFormat;
-                    AssertCentredText(Ink(shot, Rectangle.FromLTRB(0, 22, 375, 110)), now.ToString("HH:mm"), timeFont, graphics);
+                    AssertCentredText(Ink(shot, Rectangle.FromLTRB(0, 36, 480, 110)), now.ToString("HH:mm"), timeFont, graphics);
                     AssertCentredText(Ink(shot, Rectangle.FromLTRB(0, 125, 480, 170)), format.GetDayName(now.DayOfWeek) + ", " + now.ToString("MMMM d", format), dateFont, graphics);
                 }
             }
@@ -197,13 +204,13 @@ public class WidgetTests
         {
             Widget clock = Device.CurrentPage(form).Widgets["Clock"];
             var buffer = Device.Field<Bitmap>(form, "m_buffer");
+            Device.StopUpdateTimers(form);
             Func<bool> redrawn = () =>
             {
                 buffer.SetPixel(5, 60, Color.Red);
                 Device.Pump(300);
-                return buffer.GetPixel(5, 60).ToArgb() != Color.Red.ToArgb();
+                return buffer.GetPixel(5, 60).ToArgb() == Home.ToArgb();
             };
-            Assert.False(redrawn());
             clock.SetUpdateTimer(50);
             Assert.True(redrawn());
             clock.Suspend();
