@@ -90,8 +90,13 @@ static class Device
     /// </summary>
     public static void StopUpdateTimers(WidgetHostForm form)
     {
-        foreach (Widget widget in Field<IDictionary<string, Widget>>(form, "m_hostWidgets").Values.Concat(CurrentPage(form).Widgets.Values))
+        foreach (Widget widget in HostWidgets(form).Values.Concat(CurrentPage(form).Widgets.Values))
             widget.SetUpdateTimer(int.MaxValue);
+    }
+
+    public static IDictionary<string, Widget> HostWidgets(WidgetHostForm form)
+    {
+        return Field<IDictionary<string, Widget>>(form, "m_hostWidgets");
     }
 
     public static Page CurrentPage(WidgetHostForm form)

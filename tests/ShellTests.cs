@@ -7,11 +7,6 @@ using Xunit;
 
 public class ShellTests
 {
-    static IDictionary<string, Widget> HostWidgets(WidgetHostForm form)
-    {
-        return Device.Field<IDictionary<string, Widget>>(form, "m_hostWidgets");
-    }
-
     static void Drag(WidgetHostForm form, int from, int to)
     {
         Device.Mouse(form, "Down", from, 300);
@@ -25,7 +20,7 @@ public class ShellTests
         using (var form = Device.Open())
         using (var shot = Device.Render(form))
         {
-            Rectangle topBar = HostWidgets(form)["TopBar"].ClientArea;
+            Rectangle topBar = Device.HostWidgets(form)["TopBar"].ClientArea;
             Assert.Equal(new Size(480, 640), form.ClientSize);
             Assert.Equal(new Rectangle(0, 0, 480, 17), topBar);
             Assert.Equal(new Rectangle(0, 17, 480, 623), form.PageBounds);
@@ -42,7 +37,7 @@ public class ShellTests
     {
         using (var form = Device.Open())
         {
-            var dots = (PageNavigator)HostWidgets(form)["PageNavigator"];
+            var dots = (PageNavigator)Device.HostWidgets(form)["PageNavigator"];
             Page home = Device.CurrentPage(form);
             Device.Mouse(form, "Down", 400, 300);
             Device.Mouse(form, "Move", 300, 300);

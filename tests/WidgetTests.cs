@@ -117,7 +117,7 @@ public class WidgetTests
                 Environment.SetEnvironmentVariable("DEVICE_OPERATOR", null);
                 form.GotoPage("TogglePhone");
             }
-            ((TopBar)Device.Field<IDictionary<string, Widget>>(form, "m_hostWidgets")["TopBar"]).Locked = true;
+            ((TopBar)Device.HostWidgets(form)["TopBar"]).Locked = true;
             using (var locked = Device.Render(form))
                 Assert.True(Shows(locked, 238, 17, 255, 255, 0));
         }
@@ -183,7 +183,7 @@ public class WidgetTests
     {
         using (var form = Device.Open())
         {
-            var dots = (PageNavigator)Device.Field<IDictionary<string, Widget>>(form, "m_hostWidgets")["PageNavigator"];
+            var dots = (PageNavigator)Device.HostWidgets(form)["PageNavigator"];
             dots.Count = 3;
             dots.CurrentIndex = 2;
             using (var shot = Device.Render(form))
