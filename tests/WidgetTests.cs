@@ -144,10 +144,20 @@ public class WidgetTests
         }
     }
 
-    static void AssertCentredText(Rectangle ink, string text, Font font, Graphics graphics)
+    /// <summary>
+    /// The text drawn in the font is centred and as wide as the same text drawn on its own.
+    /// </summary>
+    static void AssertCentredText(Rectangle ink, string text, Font font)
     {
         Assert.InRange(ink.Left + ink.Width / 2, 236, 244);
-        Assert.InRange(ink.Width - graphics.MeasureString(text, font).Width, -12, 0);
+        using (var alone = new Bitmap(480, 200))
+        using (var graphics = Graphics.FromImage(alone))
+        using (var brush = new SolidBrush(Color.White))
+        {
+            graphics.Clear(Home);
+            graphics.DrawString(text, font, brush, 0, 0);
+            Assert.InRange(ink.Width - Ink(alone, new Rectangle(0, 0, 480, 200)).Width, -2, 2);
+        }
     }
 
     [Fact]
@@ -161,14 +171,13 @@ public class WidgetTests
             {
                 using (var form = Device.Open())
                 using (var shot = Device.Render(form))
-                using (var graphics = Graphics.FromImage(shot))
                 using (var timeFont = ShellConfig.CreateFont(39, FontStyle.Regular))
                 using (var dateFont = ShellConfig.CreateFont(9, FontStyle.Regular))
                 {
                     DateTime now = DateTime.Now;
                     DateTimeFormatInfo format = Thread.CurrentThread.CurrentUICulture.DateTimeFormat;
-                    AssertCentredText(Ink(shot, Rectangle.FromLTRB(0, 36, 480, 110)), now.ToString("HH:mm"), timeFont, graphics);
-                    AssertCentredText(Ink(shot, Rectangle.FromLTRB(0, 125, 480, 170)), format.GetDayName(now.DayOfWeek) + ", " + now.ToString("MMMM d", format), dateFont, graphics);
+                    AssertCentredText(Ink(shot, Rectangle.FromLTRB(0, 36, 480, 110)), now.ToString("HH:mm"), timeFont);
+                    AssertCentredText(Ink(shot, Rectangle.FromLTRB(0, 125, 480, 170)), format.GetDayName(now.DayOfWeek) + ", " + now.ToString("MMMM d", format), dateFont);
                 }
             }
             finally
