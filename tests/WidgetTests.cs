@@ -73,8 +73,19 @@ public class WidgetTests
             Assert.True(Shows(plain, 396, 17, 0, 255, 255));
             Assert.False(Shows(plain, 326, 14, 0, 255, 0) || Shows(plain, 362, 16, 0, 0, 255) || Shows(plain, 295, 15, 255, 0, 255) || Shows(plain, 19, 13, 128, 64, 0));
             Assert.Equal(Rectangle.Empty, Ink(plain, Battery, c => c.R > 150 && c.G < 80));
-            using (var low = StatusBar("DEVICE_BATTERY=7"))
-                Assert.False(Same(plain, low, Battery));
+            using (var form = Device.Open())
+            {
+                Environment.SetEnvironmentVariable("DEVICE_BATTERY", "7");
+                try
+                {
+                    using (var low = Device.Render(form))
+                        Assert.False(Same(plain, low, Battery));
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("DEVICE_BATTERY", null);
+                }
+            }
             using (var charging = StatusBar("DEVICE_BATTERY_STATE=Charging"))
                 Assert.True(Ink(charging, Battery).Width > Ink(plain, Battery).Width);
             using (var critical = StatusBar("DEVICE_BATTERY_STATE=Critical"))

@@ -100,8 +100,8 @@ namespace iPhoneUI.Widgets
 		private static extern int SndGetSound(SND_EVENT seSoundEvent, ref SNDFILEINFO pSoundFileInfo);
 
 		/// <summary>
-		/// Snapshots from GetSystemPowerStatus; OnDraw reads _currentStatus, so UpdateDisplay must
-		/// have run (it does in OnSetOwner) before the first draw.
+		/// Snapshots from GetSystemPowerStatus; OnDraw runs UpdateDisplay before it reads
+		/// _currentStatus, so the battery text follows the battery.
 		/// </summary>
 		private SYSTEM_POWER_STATUS_EX2 _prevStatus = null;
 		private SYSTEM_POWER_STATUS_EX2 _currentStatus = null;
@@ -204,8 +204,7 @@ namespace iPhoneUI.Widgets
 			RegisterSystemStateChange(SystemProperty.PhoneOperatorName);
 			RegisterSystemStateChange(SystemProperty.PhoneSignalStrength);
 			RegisterSystemStateChange(SystemProperty.PhoneNetwork);
-			// The power status is read before Layout so the battery text has data on the first
-			// draw.
+			// The power status is read before Layout, and again on every draw.
 			UpdateDisplay();
 			Layout();
 			// The time is redrawn every second so that it keeps the time.
@@ -311,7 +310,8 @@ namespace iPhoneUI.Widgets
 					#region Battery
 					// Charging prefixes the percentage with a dot; Critical draws it in red; every
 					// other state uses the fore colour. All three read
-					// _currentStatus.BatteryLifePercent.
+					// _currentStatus.BatteryLifePercent, read afresh here.
+					UpdateDisplay();
 					if(Microsoft.WindowsMobile.Status.SystemState.PowerBatteryState == BatteryState.Charging)
 					{	String g;
 						g = String.Format(".{0:#00}%", _currentStatus.BatteryLifePercent);
