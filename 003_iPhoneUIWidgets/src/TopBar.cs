@@ -336,14 +336,14 @@ namespace iPhoneUI.Widgets
 						// While syncing, the name is cut shorter to make room for the sync icon:
 						// over 13 characters it keeps 10 plus "...", for example 14 characters
 						// become 13.
-						name = Microsoft.WindowsMobile.Status.SystemState.PhoneOperatorName;
+						name = Microsoft.WindowsMobile.Status.SystemState.PhoneOperatorName ?? String.Empty;
 						if(name.Length > 13) name = name.Substring(0,10) + "...";
 						canvas.DrawString(name, Font, brush, Location.X + 45, Location.Y + 4);
 						canvas.AlphaBlend(m_activesyncImage, m_activesyncRectangle);
 					}
 					else
 					{
-						name = Microsoft.WindowsMobile.Status.SystemState.PhoneOperatorName;
+						name = Microsoft.WindowsMobile.Status.SystemState.PhoneOperatorName ?? String.Empty;
 						// Without the sync icon the limit is 16 characters, which become 13 plus
 						// "...".
 						if(name.Length > 16) name = name.Substring(0,13) + "...";
