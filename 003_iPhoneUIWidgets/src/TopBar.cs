@@ -261,6 +261,7 @@ namespace iPhoneUI.Widgets
         protected override void OnDispose()
         {
             SafeDisposer.SafeDispose(m_topbar);
+            SafeDisposer.SafeDispose(m_fontBattery);
             base.OnDispose();
         }
         /// Lock Status
