@@ -309,16 +309,16 @@ namespace iPhoneUI.Widgets
 					#endregion
 
 					#region Battery
-					// Charging prefixes the percentage with a dot; Critical draws it in red; every
-					// other state uses the fore colour. All three read
+					// Charging prefixes the percentage with a dot; Critical draws it in red, also
+					// while charging; every other state uses the fore colour. All three read
 					// _currentStatus.BatteryLifePercent, read afresh here.
 					UpdateDisplay();
-					if(Microsoft.WindowsMobile.Status.SystemState.PowerBatteryState == BatteryState.Charging)
+					if(Microsoft.WindowsMobile.Status.SystemState.PowerBatteryState.HasFlag(BatteryState.Charging))
 					{	String g;
 						g = String.Format(".{0:#00}%", _currentStatus.BatteryLifePercent);
-						canvas.DrawString(g, FontBattery, brush, Location.X + 420, Location.Y + 4);
+						canvas.DrawString(g, FontBattery, Microsoft.WindowsMobile.Status.SystemState.PowerBatteryState.HasFlag(BatteryState.Critical) ? redBrush : brush, Location.X + 420, Location.Y + 4);
 					}
-					else if(Microsoft.WindowsMobile.Status.SystemState.PowerBatteryState == BatteryState.Critical)
+					else if(Microsoft.WindowsMobile.Status.SystemState.PowerBatteryState.HasFlag(BatteryState.Critical))
 					{	String g;
 						g = String.Format("{0:#00}%", _currentStatus.BatteryLifePercent);
 						canvas.DrawString(g, FontBattery, redBrush, Location.X + 420, Location.Y + 4);
