@@ -89,14 +89,14 @@ namespace iPhoneUI.Widgets
 		#region IEqualityComparer<Microsoft.WindowsMobile.PocketOutlook.Appointment> Members
 
 		/// <summary>
-		/// Two nulls count as equal and one null as unequal; otherwise equality rests on the
-		/// combined hash, so two different appointments whose hashes collide compare as equal.
+		/// Two nulls count as equal and one null as unequal; otherwise the start, end, subject and
+		/// location must all match.
 		/// </summary>
 		public bool Equals(Microsoft.WindowsMobile.PocketOutlook.Appointment a, Microsoft.WindowsMobile.PocketOutlook.Appointment b)
 		{
 			if (a == null && b == null) return true;
 			if (a == null || b == null) return false;
-			return GetHashCode(a) == GetHashCode(b);
+			return a.Start == b.Start && a.End == b.End && a.Subject == b.Subject && a.Location == b.Location;
 		}
 
 		public int GetHashCode(Microsoft.WindowsMobile.PocketOutlook.Appointment obj)
