@@ -41,9 +41,9 @@ namespace iPhoneUI.Widgets
 			if (Count > 1)//Dont draw for single item.
 			{
 				Size size = m_activePage.Size();
-				// Dots are spaced 24 px apart. For example, Width 320 and Count 3 give x = 160 -
-				// 36 = 124.
-				int x = Size.Width / 2 - (int)(24 * (Count / 2.0)); //center horizontally
+				// Dots are spaced 24 px apart. For example, Width 320 and Count 3 give x = Location.X +
+				// 160 - 36 = Location.X + 124.
+				int x = Location.X + Size.Width / 2 - (int)(24 * (Count / 2.0)); //center horizontally
 				for (int i = 0; i < Count; i++)
 				{
 					Rectangle r = new Rectangle(x, Location.Y, size.Width, size.Height);
