@@ -187,7 +187,7 @@ public class WidgetTests
                 {
                     DateTime now = DateTime.Now;
                     DateTimeFormatInfo format = Thread.CurrentThread.CurrentUICulture.DateTimeFormat;
-                    AssertCentredText(Ink(shot, Rectangle.FromLTRB(0, 36, 480, 110)), now.ToString("HH:mm"), timeFont);
+                    AssertCentredText(Ink(shot, Rectangle.FromLTRB(0, 20, 375, 110)), now.ToString("HH:mm"), timeFont);
                     AssertCentredText(Ink(shot, Rectangle.FromLTRB(0, 125, 480, 170)), format.GetDayName(now.DayOfWeek) + ", " + now.ToString("MMMM d", format), dateFont);
                 }
             }
