@@ -33,6 +33,22 @@ public class WidgetTests
         }
     }
 
+    /// <summary>
+    /// The open form drawn while the device variable has the value.
+    /// </summary>
+    static Bitmap RenderWith(WidgetHostForm form, string name, string value)
+    {
+        Environment.SetEnvironmentVariable(name, value);
+        try
+        {
+            return Device.Render(form);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable(name, null);
+        }
+    }
+
     static bool Same(Bitmap a, Bitmap b, Rectangle area)
     {
         for (int x = area.Left; x < area.Right; x++)
@@ -74,18 +90,8 @@ public class WidgetTests
             Assert.False(Shows(plain, 326, 14, 0, 255, 0) || Shows(plain, 362, 16, 0, 0, 255) || Shows(plain, 295, 15, 255, 0, 255) || Shows(plain, 19, 13, 128, 64, 0));
             Assert.Equal(Rectangle.Empty, Ink(plain, Battery, c => c.R > 150 && c.G < 80));
             using (var form = Device.Open())
-            {
-                Environment.SetEnvironmentVariable("DEVICE_BATTERY", "7");
-                try
-                {
-                    using (var low = Device.Render(form))
-                        Assert.False(Same(plain, low, Battery));
-                }
-                finally
-                {
-                    Environment.SetEnvironmentVariable("DEVICE_BATTERY", null);
-                }
-            }
+            using (var low = RenderWith(form, "DEVICE_BATTERY", "7"))
+                Assert.False(Same(plain, low, Battery));
             using (var charging = StatusBar("DEVICE_BATTERY_STATE=Charging"))
                 Assert.True(Ink(charging, Battery).Width > Ink(plain, Battery).Width);
             using (var critical = StatusBar("DEVICE_BATTERY_STATE=Critical"))
@@ -117,15 +123,13 @@ public class WidgetTests
         using (var named = StatusBar("DEVICE_OPERATOR=Flight Mode"))
         {
             form.GotoPage("TogglePhone");
-            Environment.SetEnvironmentVariable("DEVICE_OPERATOR", " ");
             try
             {
-                using (var off = Device.Render(form))
+                using (var off = RenderWith(form, "DEVICE_OPERATOR", " "))
                     Assert.True(Same(named, off, Operator));
             }
             finally
             {
-                Environment.SetEnvironmentVariable("DEVICE_OPERATOR", null);
                 form.GotoPage("TogglePhone");
             }
             ((TopBar)Device.HostWidgets(form)["TopBar"]).Locked = true;
