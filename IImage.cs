@@ -25,7 +25,7 @@ namespace iPhoneUI
 		[PreserveSig]
 		UInt32 SetImageFlags(UInt32 flags);
 		[PreserveSig]
-		UInt32 Draw(IntPtr hdc, ref Rectangle dstRect, IntPtr NULL);
+		UInt32 Draw(IntPtr hdc, ref Rectangle dstRect, IntPtr srcRect);
 		[PreserveSig]
 		UInt32 PushIntoSink();
 		[PreserveSig]

@@ -13,7 +13,7 @@ using iPhoneUI.Shell;
 
 namespace iPhoneUI {
 	public class WidgetHostForm : Form, IWidgetOwner {
-		private Timer timer1;
+		private Timer timeoutTimer;
 		
 		[DllImport("aygshell.dll")]
 		static extern uint SndPlaySync(string pszSoundFile, uint dwFlags);
@@ -115,13 +115,13 @@ namespace iPhoneUI {
         private void InitializeComponent()
         {
 			System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(WidgetHostForm));
-			this.timer1 = new System.Windows.Forms.Timer();
+			this.timeoutTimer = new System.Windows.Forms.Timer();
 			this.SuspendLayout();
 			// 
-			// timer1
+			// timeoutTimer
 			// 
-			this.timer1.Interval = 20000;
-			this.timer1.Tick += new System.EventHandler(this.timer1_Tick);
+			this.timeoutTimer.Interval = 20000;
+			this.timeoutTimer.Tick += new System.EventHandler(this.timeoutTimer_Tick);
 			// 
 			// WidgetHostForm
 			// 
@@ -251,7 +251,7 @@ namespace iPhoneUI {
 
 			// The designer value of 20000 ms is replaced by the configured timeout; Timer.Interval
 			// must be above zero.
-			timer1.Interval = m_shellConfig.HostConfig.TimeOut;
+			timeoutTimer.Interval = m_shellConfig.HostConfig.TimeOut;
 		}
 
 		public void GotoPage(string name) {
@@ -328,7 +328,7 @@ namespace iPhoneUI {
 				}
 
 				//the home page (springboard) does not timeout
-				timer1.Enabled = m_currentPage.Name != "Home";
+				timeoutTimer.Enabled = m_currentPage.Name != "Home";
 					
 				m_currentPage.Resume();
 				// Rebuild every cached page on each visit would lose scroll and state, so pages
@@ -478,13 +478,13 @@ namespace iPhoneUI {
             if (m_currentPage != null)
                 m_currentPage.Resume();
 			Invalidate();
-			timer1.Enabled = m_currentPage.Name != "Home";
+			timeoutTimer.Enabled = m_currentPage.Name != "Home";
 			base.OnActivated(e);
         }
 
 		protected override void OnDeactivate(EventArgs e)
         {
-			timer1.Enabled = false;
+			timeoutTimer.Enabled = false;
 			if (m_currentPage != null) m_currentPage.Suspend();
 			base.OnDeactivate(e);
         }
@@ -495,12 +495,12 @@ namespace iPhoneUI {
         /// touches on Home never start the timeout.
         /// </summary>
         void ResetTimeoutTimer() {
-          if (timer1.Enabled) {
-            timer1.Enabled = false;
-            timer1.Enabled = true;
+          if (timeoutTimer.Enabled) {
+            timeoutTimer.Enabled = false;
+            timeoutTimer.Enabled = true;
           }
         }
-		private void timer1_Tick(object sender, EventArgs e)
+		private void timeoutTimer_Tick(object sender, EventArgs e)
         {
             Lock();
 			

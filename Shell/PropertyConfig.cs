@@ -35,10 +35,10 @@ namespace iPhoneUI.Shell
         {
             get
             {
-                XmlNode list = GetNode().SelectSingleNode("object");
+                XmlNode obj = GetNode().SelectSingleNode("object");
 
-                if (list != null)
-                    return new ObjectConfig(list);
+                if (obj != null)
+                    return new ObjectConfig(obj);
 
                 return null;
             }

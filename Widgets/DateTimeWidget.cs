@@ -60,22 +60,22 @@ namespace iPhoneUI.Widgets
 			// of 180 is kept below opaque for emulator drawing speed, per the note on this line.
 			canvas.AlphaBlend(m_background, 180, ClientArea, Rectangle.FromLTRB(0, 0, m_background.Width, m_background.Height)); // 180 alpha fixes performance problems in emulator
 
-			CultureInfo c = System.Threading.Thread.CurrentThread.CurrentUICulture;
+			CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentUICulture;
 		   	string text = String.Empty;
 			// The time is formatted with the invariant culture and a 24-hour pattern, so it never
 			// shows AM/PM; only the date line follows the UI culture.
 			text += DateTime.Now.ToString("HH:mm",CultureInfo.InvariantCulture);
 
-			DateTime d = DateTime.Now.Date;
+			DateTime date = DateTime.Now.Date;
 
 			// Day name and month come from the current UI culture, for example "Monday, March 5"
 			// under an English culture.
-			string foo = String.Format("{0}, {1}", c.DateTimeFormat.GetDayName(d.DayOfWeek), d.ToString("MMMM d", c));
+			string dayAndDate = String.Format("{0}, {1}", culture.DateTimeFormat.GetDayName(date.DayOfWeek), date.ToString("MMMM d", culture));
 
 			using (Brush brush = new SolidBrush(ForeColor))
 			{
 				canvas.DrawString(text, TimeFont, brush, CenterString(text, TimeFont, canvas), Location.Y - 3);
-				canvas.DrawString(foo, Font, brush, CenterString(foo, Font, canvas), Location.Y + 118);
+				canvas.DrawString(dayAndDate, Font, brush, CenterString(dayAndDate, Font, canvas), Location.Y + 118);
 			}
 		}
 	}

@@ -59,7 +59,7 @@ namespace iPhoneUI.Widgets
 		private Rectangle m_verylowRectangle;
 		#endregion Point & Rectangle Members
 
-		private bool o;
+		private bool m_locked;
 		private Font m_fontBattery;
 
 		[DllImport("coredll.dll")]
@@ -267,8 +267,8 @@ namespace iPhoneUI.Widgets
         /// Lock Status
         public bool Locked
         {
-            get { return o; }
-            set { o = value; }
+            get { return m_locked; }
+            set { m_locked = value; }
         }
         /// <summary>
         /// Font of the battery percentage; replacing it disposes the old one.
