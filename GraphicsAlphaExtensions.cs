@@ -19,7 +19,7 @@ namespace iPhoneUI
                 // Per pixel alpha does work, but the image must be 32bppPArgb
                 BlendFunction blendFunction = new BlendFunction
                 {
-                    BlendOp = 0,
+                    BlendOp = NativeMethods.AC_SRC_OVER,
                     BlendFlags = 0,
                     SourceConstantAlpha = sourceConstantAlpha,
                     AlphaFormat = 0
@@ -51,7 +51,7 @@ namespace iPhoneUI
                 // Per pixel alpha does work, but the image must be 32bppPArgb
                 BlendFunction blendFunction = new BlendFunction
                 {
-                    BlendOp = 0,
+                    BlendOp = NativeMethods.AC_SRC_OVER,
                     BlendFlags = 0,
                     SourceConstantAlpha = sourceConstantAlpha,
                     AlphaFormat = 0

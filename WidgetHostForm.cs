@@ -167,10 +167,10 @@ namespace iPhoneUI {
 
         private bool SetDeviceState(int dwDevice, int dwState)
         {
-            IntPtr pDevice = new IntPtr(0);
+            IntPtr pDevice = IntPtr.Zero;
             RDD rdd;
             uint err = GetWirelessDevice(ref pDevice, 0);
-            if (err != (uint)0)
+            if (err != 0)
                 return false;
 
             IntPtr pDeviceList = pDevice;
@@ -178,9 +178,9 @@ namespace iPhoneUI {
             {
                 rdd = (RDD)Marshal.PtrToStructure(pDevice, typeof(RDD));
                 // Every device of the requested type is switched, not only the first.
-                if ((rdd.DeviceType == dwDevice))
+                if (rdd.DeviceType == dwDevice)
                 {
-                    err = ChangeRadioState(ref rdd, dwState, (int)SAVEACTION.RADIODEVICES_PRE_SAVE);
+                    err = ChangeRadioState(ref rdd, dwState, SAVEACTION.RADIODEVICES_PRE_SAVE);
                 }
                 pDevice = rdd.pNext;
             }
@@ -190,7 +190,7 @@ namespace iPhoneUI {
             // Turning a radio off counts as success even if ChangeRadioState failed. err only
             // holds the result of the last matching device, or of GetWirelessDevice when no device
             // matched.
-            if (err == (uint)0 || dwState == (uint)RADIODEVSTATE.RADIODEVICES_OFF)
+            if (err == 0 || dwState == RADIODEVSTATE.RADIODEVICES_OFF)
                 return true;
             else
                 return false;

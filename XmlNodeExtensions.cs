@@ -61,7 +61,7 @@ namespace iPhoneUI
             if (!string.IsNullOrEmpty(value))
             {
                 if (type.IsEnum)
-                    return (Enum)Enum.Parse(type, value, true);
+                    return Enum.Parse(type, value, true);
 
                 if (type == typeof(bool))
                     return XmlConvert.ToBoolean(value);

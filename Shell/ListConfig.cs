@@ -19,14 +19,14 @@ namespace iPhoneUI.Shell
 
 		public IList Create()
 		{
-			IList it = CreateListInstance();
+			IList list = CreateListInstance();
 			// Each child "object" node becomes one item, kept in document order.
 			foreach (ObjectConfig item in this.ListContents)
 			{
-                it.Add(item.CreateInstance());
+                list.Add(item.CreateInstance());
                 
 			}
-			return it;
+			return list;
 		}
 
 		public IEnumerable<ObjectConfig> ListContents
@@ -39,10 +39,7 @@ namespace iPhoneUI.Shell
 
 		private IList CreateListInstance()
 		{
-			Type gl = typeof(List<>);
-			Type cmp = gl.MakeGenericType(new Type[] { m_itemType });
-            
-			return Activator.CreateInstance(cmp) as IList;
+			return Activator.CreateInstance(typeof(List<>).MakeGenericType(new Type[] { m_itemType })) as IList;
 		}
 	}
 }

@@ -61,10 +61,9 @@ namespace iPhoneUI.Widgets
 			canvas.AlphaBlend(m_background, 180, ClientArea, Rectangle.FromLTRB(0, 0, m_background.Width, m_background.Height)); // 180 alpha fixes performance problems in emulator
 
 			CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentUICulture;
-		   	string text = String.Empty;
 			// The time is formatted with the invariant culture and a 24-hour pattern, so it never
 			// shows AM/PM; only the date line follows the UI culture.
-			text += DateTime.Now.ToString("HH:mm",CultureInfo.InvariantCulture);
+			string text = DateTime.Now.ToString("HH:mm",CultureInfo.InvariantCulture);
 
 			DateTime date = DateTime.Now.Date;
 

@@ -68,9 +68,9 @@ namespace iPhoneUI.Widgets
 		[StructLayout(LayoutKind.Sequential, CharSet = CharSet.Auto)]
 		private struct SNDFILEINFO
 		{
-			[MarshalAs(UnmanagedType.ByValTStr, SizeConst = 260)]
+			[MarshalAs(UnmanagedType.ByValTStr, SizeConst = NativeMethods.MAX_PATH)]
 			public string szPathName;
-			[MarshalAs(UnmanagedType.ByValTStr, SizeConst = 260)]
+			[MarshalAs(UnmanagedType.ByValTStr, SizeConst = NativeMethods.MAX_PATH)]
 			public string szDisplayName;
 			/// <summary>
 			/// (<see cref="SND_SOUNDTYPE"/>) Describes the sound type being used.
@@ -193,7 +193,7 @@ namespace iPhoneUI.Widgets
 		protected override void OnSetOwner()
 		{
 			// Set the topbar to it's smallest possible size
-			SetInitialSize(new Size(0, (13)));			
+			SetInitialSize(new Size(0, 13));			
 			RegisterSystemStateChange(SystemProperty.PhoneMessageCount);			
 			RegisterSystemStateChange(SystemProperty.PhoneUnreadPagedMessageCount);
 			RegisterSystemStateChange(SystemProperty.PhoneNoService);
@@ -314,19 +314,16 @@ namespace iPhoneUI.Widgets
 					// _currentStatus.BatteryLifePercent, read afresh here.
 					UpdateDisplay();
 					if(Microsoft.WindowsMobile.Status.SystemState.PowerBatteryState.HasFlag(BatteryState.Charging))
-					{	String g;
-						g = String.Format(".{0:#00}%", _currentStatus.BatteryLifePercent);
-						canvas.DrawString(g, FontBattery, Microsoft.WindowsMobile.Status.SystemState.PowerBatteryState.HasFlag(BatteryState.Critical) ? redBrush : brush, Location.X + 420, Location.Y + 4);
+					{
+						canvas.DrawString(String.Format(".{0:#00}%", _currentStatus.BatteryLifePercent), FontBattery, Microsoft.WindowsMobile.Status.SystemState.PowerBatteryState.HasFlag(BatteryState.Critical) ? redBrush : brush, Location.X + 420, Location.Y + 4);
 					}
 					else if(Microsoft.WindowsMobile.Status.SystemState.PowerBatteryState.HasFlag(BatteryState.Critical))
-					{	String g;
-						g = String.Format("{0:#00}%", _currentStatus.BatteryLifePercent);
-						canvas.DrawString(g, FontBattery, redBrush, Location.X + 420, Location.Y + 4);
+					{
+						canvas.DrawString(String.Format("{0:#00}%", _currentStatus.BatteryLifePercent), FontBattery, redBrush, Location.X + 420, Location.Y + 4);
 					}
 					else
-					{	String g;
-						g = String.Format("{0:#00}%", _currentStatus.BatteryLifePercent);
-						canvas.DrawString(g, FontBattery, brush, Location.X + 420, Location.Y + 4);
+					{
+						canvas.DrawString(String.Format("{0:#00}%", _currentStatus.BatteryLifePercent), FontBattery, brush, Location.X + 420, Location.Y + 4);
 					}
 					#endregion 
 
@@ -353,13 +350,11 @@ namespace iPhoneUI.Widgets
 					#endregion
 
 					#region Flight Mode
-					String m;
 					// Flight Mode text is drawn at the same spot as the operator name, on top of
 					// it rather than in its place.
 					if(Microsoft.WindowsMobile.Status.SystemState.PhoneRadioOff)
 					{
-						m = String.Format("Flight Mode");
-						canvas.DrawString(m, Font, brush, Location.X + 45, Location.Y + 4);
+						canvas.DrawString("Flight Mode", Font, brush, Location.X + 45, Location.Y + 4);
 					}
 					#endregion
 				}
