@@ -58,7 +58,7 @@ namespace iPhoneUI
         {
             foreach (WidgetConfig widget in configs)
             {
-                Widgets.Widget w = WidgetFactory.CreateWidget(instance, widget);
+                Widget w = WidgetFactory.CreateWidget(instance, widget);
 
                 // Placement runs before the Add, so the widget is not among the existing widgets
                 // it is placed against.

@@ -42,9 +42,9 @@ namespace iPhoneUI.Commands
            // thread for the whole duration.
            var led= new Led();
 
-            led.SetLedStatus(1, iPhoneUI.Widgets.Led.LedState.On);
+            led.SetLedStatus(1, Led.LedState.On);
             Thread.Sleep(int.Parse(content)); //Milliseconds
-            led.SetLedStatus(1, iPhoneUI.Widgets.Led.LedState.Off);
+            led.SetLedStatus(1, Led.LedState.Off);
 
         }
 

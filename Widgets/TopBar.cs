@@ -313,11 +313,11 @@ namespace iPhoneUI.Widgets
 					// while charging; every other state uses the fore colour. All three read
 					// _currentStatus.BatteryLifePercent, read afresh here.
 					UpdateDisplay();
-					if(Microsoft.WindowsMobile.Status.SystemState.PowerBatteryState.HasFlag(BatteryState.Charging))
+					if(SystemState.PowerBatteryState.HasFlag(BatteryState.Charging))
 					{
-						canvas.DrawString(String.Format(".{0:#00}%", _currentStatus.BatteryLifePercent), FontBattery, Microsoft.WindowsMobile.Status.SystemState.PowerBatteryState.HasFlag(BatteryState.Critical) ? redBrush : brush, Location.X + 420, Location.Y + 4);
+						canvas.DrawString(String.Format(".{0:#00}%", _currentStatus.BatteryLifePercent), FontBattery, SystemState.PowerBatteryState.HasFlag(BatteryState.Critical) ? redBrush : brush, Location.X + 420, Location.Y + 4);
 					}
-					else if(Microsoft.WindowsMobile.Status.SystemState.PowerBatteryState.HasFlag(BatteryState.Critical))
+					else if(SystemState.PowerBatteryState.HasFlag(BatteryState.Critical))
 					{
 						canvas.DrawString(String.Format("{0:#00}%", _currentStatus.BatteryLifePercent), FontBattery, redBrush, Location.X + 420, Location.Y + 4);
 					}
@@ -329,19 +329,19 @@ namespace iPhoneUI.Widgets
 
 					#region ActiveSync
 					String name;
-					if(Microsoft.WindowsMobile.Status.SystemState.ActiveSyncStatus == ActiveSyncStatus.Synchronizing)
+					if(SystemState.ActiveSyncStatus == ActiveSyncStatus.Synchronizing)
 					{
 						// While syncing, the name is cut shorter to make room for the sync icon:
 						// over 13 characters it keeps 10 plus "...", for example 14 characters
 						// become 13.
-						name = Microsoft.WindowsMobile.Status.SystemState.PhoneOperatorName ?? String.Empty;
+						name = SystemState.PhoneOperatorName ?? String.Empty;
 						if(name.Length > 13) name = name.Substring(0,10) + "...";
 						canvas.DrawString(name, Font, brush, Location.X + 45, Location.Y + 4);
 						canvas.AlphaBlend(m_activesyncImage, m_activesyncRectangle);
 					}
 					else
 					{
-						name = Microsoft.WindowsMobile.Status.SystemState.PhoneOperatorName ?? String.Empty;
+						name = SystemState.PhoneOperatorName ?? String.Empty;
 						// Without the sync icon the limit is 16 characters, which become 13 plus
 						// "...".
 						if(name.Length > 16) name = name.Substring(0,13) + "...";
@@ -352,7 +352,7 @@ namespace iPhoneUI.Widgets
 					#region Flight Mode
 					// Flight Mode text is drawn at the same spot as the operator name, on top of
 					// it rather than in its place.
-					if(Microsoft.WindowsMobile.Status.SystemState.PhoneRadioOff)
+					if(SystemState.PhoneRadioOff)
 					{
 						canvas.DrawString("Flight Mode", Font, brush, Location.X + 45, Location.Y + 4);
 					}
@@ -361,14 +361,14 @@ namespace iPhoneUI.Widgets
 				#endregion
 
 				#region Topbar Icons
-					if (Microsoft.WindowsMobile.Status.SystemState.BluetoothStatePowerOn) canvas.AlphaBlend(m_bluetoothImage, m_bluetoothRectangle);
-					if (Microsoft.WindowsMobile.Status.SystemState.WiFiStatePowerOn) canvas.AlphaBlend(m_wifiImage, m_wifiRectangle);
-					if (Microsoft.WindowsMobile.Status.SystemState.HeadsetPresent) canvas.AlphaBlend(m_headsetImage, m_headsetRectangle);
+					if (SystemState.BluetoothStatePowerOn) canvas.AlphaBlend(m_bluetoothImage, m_bluetoothRectangle);
+					if (SystemState.WiFiStatePowerOn) canvas.AlphaBlend(m_wifiImage, m_wifiRectangle);
+					if (SystemState.HeadsetPresent) canvas.AlphaBlend(m_headsetImage, m_headsetRectangle);
 					if (IsOn()) canvas.AlphaBlend(m_soundImage, m_soundRectangle);
 					if (IsMuted()) canvas.AlphaBlend(m_muteImage, m_muteRectangle);
 					if (InVibrateMode()) canvas.AlphaBlend(m_vibrateImage, m_vibrateRectangle);
 					// The airplane image stands for no service, not for the radio being off.
-					if (Microsoft.WindowsMobile.Status.SystemState.PhoneNoService) canvas.AlphaBlend(m_airplaneImage, m_airplaneRectangle);
+					if (SystemState.PhoneNoService) canvas.AlphaBlend(m_airplaneImage, m_airplaneRectangle);
 				#endregion
 				}
 			}
